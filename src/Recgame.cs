@@ -133,7 +133,10 @@ namespace aocrecs2
 				ms.Dispose();
 
                 //input解凍データ解析
-                analyzeHeader(dData);
+                if (analyzeHeader(dData) == 1)
+                {
+                    return 1;
+                }
                 analyzeBody(rd);
 
                 rd.Close();
@@ -149,7 +152,7 @@ namespace aocrecs2
         public void setChat(RichTextBox rtx)
         {
             //プレイ中チャットを記録する
-            Color[] teamcolor = { Color.FromArgb(0xC0), Color.FromArgb(0xE00000), Color.FromArgb(0xC000), Color.FromArgb(0xC0C000), Color.FromArgb(0x00C0C0), Color.FromArgb(0xC00080), Color.FromArgb(0x808080), Color.FromArgb(0xFF8000) };
+            Color[] teamcolor = { Color.FromArgb(0x00, 0x00, 0xC0), Color.FromArgb(0xE0, 0x00, 0x00), Color.FromArgb(0x00, 0xC0, 0x00), Color.FromArgb(0xC0, 0xC0, 0x00), Color.FromArgb(0x00, 0xC0, 0xC0), Color.FromArgb(0xC0, 0x00, 0x80), Color.FromArgb(0x80, 0x80, 0x80), Color.FromArgb(0xFF, 0x80, 0x00) };
 
             rtx.Clear();
             int pt = 0;
