@@ -134,7 +134,7 @@ namespace aocrecs2.Tests
         public void refuses_files_it_cannot_read()
         {
             string text = Path.GetTempFileName();
-            File.WriteAllText(text, "これは記録ファイルではありません");
+            File.WriteAllText(text, "this is not a recorded game");
             string empty = Path.GetTempFileName();
             File.WriteAllBytes(empty, new byte[8]);
             string old_version = rec_file.write(new[] { "A", "B" }, new[] { 1, 2 }, new byte[] { 0, 1 }, 9, null, "VER 9.2", "@#1A: hi");
