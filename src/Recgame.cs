@@ -105,10 +105,11 @@ namespace aocrecs2
         public int readRecgame(string filename)
         {
             //記録ファイル読み込み
+            FileStream fs = null;
             try
             {
             
-                FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
+                fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
                 BinaryReader rd = new BinaryReader(fs);
 
  
@@ -147,6 +148,14 @@ namespace aocrecs2
             catch (Exception)
             {
                 return 1;
+            }
+            finally
+            {
+                //途中で戻っても記録ファイルを閉じる
+                if (fs != null)
+                {
+                    fs.Close();
+                }
             }
         }
         public void setChat(RichTextBox rtx)
