@@ -129,7 +129,7 @@ namespace aocrecs2
                 //ストリームに展開して、zlib解凍
                 MemoryStream ms = new MemoryStream();
            		ms.Write (buffer, 0, buffer.Length);
-                byte[] dData = inflate1(ms);
+                byte[] dData = inflate(ms);
                 ms.Close();
 				ms.Dispose();
 
@@ -176,15 +176,15 @@ namespace aocrecs2
                 pt += st.Length - 2;
             }
         }
-        private byte[] inflate1(MemoryStream ms)
+        private byte[] inflate(MemoryStream ms)
         {
             //zlibの解凍
             ms.Seek(0, SeekOrigin.Begin);
 
             Inflater inflater = new Inflater(true);
 
-            // 第一引数は解凍データを受け取るストリーム
-            // 第二引数は解凍する半INflaterクラスのオブジェクト
+            // 第一引数は圧縮データを読み出すストリーム
+            // 第二引数は解凍するInflaterクラスのオブジェクト
             InflaterInputStream iis = new InflaterInputStream(ms, inflater);
 
             byte[] buffer = new byte[5000000]; //5MB解凍用バッファ
@@ -690,7 +690,7 @@ namespace aocrecs2
         private int analyzeBody(BinaryReader br)
         {
             int length;
-            int duraction_num = 0;
+            int duration_num = 0;
             this.chat_in_game.Clear();
             while (br.PeekChar() > -1)
             {
@@ -703,7 +703,7 @@ namespace aocrecs2
                         br.ReadBytes(4);
                         break;
                     case 0x02:
-                        duraction_num += br.ReadInt32();
+                        duration_num += br.ReadInt32();
                         int temp = br.ReadInt32();
                         if (temp == 0)
                         {
@@ -739,7 +739,7 @@ namespace aocrecs2
                 }
 
             }
-            this.duration = new TimeSpan(0, 0, 0, 0, duraction_num);
+            this.duration = new TimeSpan(0, 0, 0, 0, duration_num);
             return 0;
         }
         private static byte[] readBlock(BinaryReader br, int count)
