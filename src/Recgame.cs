@@ -234,7 +234,7 @@ namespace aocrecs2
             }
 
             pt += 4;
-            this.ai_exist = (int)hData[pt];
+            this.ai_exist = hData[pt];
             pt += 4;
             if (this.ai_exist == 1)
             {
@@ -242,7 +242,7 @@ namespace aocrecs2
                 short num_ai_files = BitConverter.ToInt16(hData, pt);
                 pt += 2;
                 pt += 4;
-                for (int i = 0; i < (int)num_ai_files; i++)
+                for (int i = 0; i < num_ai_files; i++)
                 {
                     int file_size = BitConverter.ToInt32(hData, pt);
                     pt += 4;
@@ -255,7 +255,7 @@ namespace aocrecs2
                     short ai_variables = BitConverter.ToInt16(hData, pt);
                     pt += 2;
                     pt += 4;
-                    pt += 400 * (int)ai_variables;
+                    pt += 400 * ai_variables;
                 }
                 pt += 5544;
             }
@@ -432,7 +432,7 @@ namespace aocrecs2
 
             for (int i = 1; i < 9; i++)
             {
-                this.entry_player_team[i] = (int)hData[pt] - 1;
+                this.entry_player_team[i] = hData[pt] - 1;
                 pt++;
             }
 
@@ -505,7 +505,7 @@ namespace aocrecs2
                     pt += 2;
                     for (int i = 0; i < 256; i++)
                     {
-                        if (hData[pt + i] == (byte)10)
+                        if (hData[pt + i] == 10)
                         {
                             this.map_name = Encoding.GetEncoding("Shift_JIS").GetString(hData, pt, i);
                             break;
@@ -522,7 +522,7 @@ namespace aocrecs2
                         pt += 2;
                         for (int i = 0; i < 256; i++)
                         {
-                            if (hData[pt + i] == (byte)10)
+                            if (hData[pt + i] == 10)
                             {
                                 this.map_name = Encoding.ASCII.GetString(hData, pt, i);
                                 break;
@@ -540,7 +540,7 @@ namespace aocrecs2
                         pt += 2;
                         for (int i = 0; i < 256; i++)
                         {
-                            if (hData[pt + i] == (byte)10)
+                            if (hData[pt + i] == 10)
                             {
                                 this.map_name = Encoding.ASCII.GetString(hData, pt, i);
                                 break;
@@ -559,7 +559,7 @@ namespace aocrecs2
                         pt += 2;
                         for (int i = 0; i < 256; i++)
                         {
-                            if (hData[pt + i] == (byte)10)
+                            if (hData[pt + i] == 10)
                             {
                                 this.map_name = Encoding.GetEncoding("gb2312").GetString(hData, pt, i);
                                 break;
@@ -577,7 +577,7 @@ namespace aocrecs2
                         pt += 2;
                         for (int i = 0; i < 256; i++)
                         {
-                            if (hData[pt + i] == (byte)10)
+                            if (hData[pt + i] == 10)
                             {
                                 this.map_name = Encoding.GetEncoding("big5").GetString(hData, pt, i);
                                 break;
@@ -595,7 +595,7 @@ namespace aocrecs2
                         pt += 2;
                         for (int i = 0; i < 256; i++)
                         {
-                            if (hData[pt + i] == (byte)10)
+                            if (hData[pt + i] == 10)
                             {
                                 this.map_name = Encoding.GetEncoding("ks_c_5601-1987").GetString(hData, pt, i);
                                 break;
@@ -613,7 +613,7 @@ namespace aocrecs2
                         pt += 2;
                         for (int i = 0; i < 256; i++)
                         {
-                            if (hData[pt + i] == (byte)10)
+                            if (hData[pt + i] == 10)
                             {
                                 this.map_name = Encoding.ASCII.GetString(hData, pt, i);
                                 break;
