@@ -86,8 +86,7 @@ namespace aocrecs2
             FileStream fs = new FileStream(filename,FileMode.Open,FileAccess.Read);
             BinaryReader rd = new BinaryReader(fs);
 
-            byte[] br = new byte[fs.Length];
-            br = rd.ReadBytes((int)fs.Length);
+            byte[] br = rd.ReadBytes((int)fs.Length);
             byte[] res;
             SHA1 sha1 = new SHA1Managed();
             res = sha1.ComputeHash(br); //ハッシュを計算
@@ -123,8 +122,7 @@ namespace aocrecs2
                 }
 
                 // ZLIB部分読み込み
-                int length = rec_length - 8;
-                buffer = readBlock(rd, length);
+                buffer = readBlock(rd, rec_length - 8);
            
                 //ストリームに展開して、zlib解凍
                 MemoryStream ms = new MemoryStream();
