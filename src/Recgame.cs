@@ -487,19 +487,11 @@ namespace aocrecs2
             if (map_id == 44)
             {
                 // カスタムマップ名
-                string str1 = "マップの種類";
-                string str2 = "Map Type";
-                string str3 = "Tipo de mapa";
-                string str5 = "Kartentyp";
-                string str7 = "地图类型";
-                string str8 = "地圖類別";
-                string str9 = "지도 종류";
-
-                byte[] key1 = Encoding.GetEncoding("Shift_JIS").GetBytes(str1);
-                pt = seekData(subpt, hData, key1);
+                byte[] key_ja = Encoding.GetEncoding("Shift_JIS").GetBytes("マップの種類");
+                pt = seekData(subpt, hData, key_ja);
                 if (pt > -1)
                 {
-                    pt += key1.Length;
+                    pt += key_ja.Length;
                     pt += 2;
                     for (int i = 0; i < 256; i++)
                     {
@@ -512,11 +504,11 @@ namespace aocrecs2
                 }
                 if (this.map_name == "")
                 {
-                    byte[] key2 = Encoding.ASCII.GetBytes(str2);
-                    pt = seekData(subpt, hData, key2);
+                    byte[] key_en = Encoding.ASCII.GetBytes("Map Type");
+                    pt = seekData(subpt, hData, key_en);
                     if (pt > -1)
                     {
-                        pt += key2.Length;
+                        pt += key_en.Length;
                         pt += 2;
                         for (int i = 0; i < 256; i++)
                         {
@@ -530,11 +522,11 @@ namespace aocrecs2
                 }
                 if (this.map_name == "")
                 {
-                    byte[] key3 = Encoding.ASCII.GetBytes(str3);
-                    pt = seekData(subpt, hData, key3);
+                    byte[] key_es = Encoding.ASCII.GetBytes("Tipo de mapa");
+                    pt = seekData(subpt, hData, key_es);
                     if (pt > -1)
                     {
-                        pt += key3.Length;
+                        pt += key_es.Length;
                         pt += 2;
                         for (int i = 0; i < 256; i++)
                         {
@@ -549,11 +541,11 @@ namespace aocrecs2
 
                 if (this.map_name == "")
                 {
-                    byte[] key5 = Encoding.GetEncoding("gb2312").GetBytes(str7);
-                    pt = seekData(subpt, hData, key5);
+                    byte[] key_zh_cn = Encoding.GetEncoding("gb2312").GetBytes("地图类型");
+                    pt = seekData(subpt, hData, key_zh_cn);
                     if (pt > -1)
                     {
-                        pt += key5.Length;
+                        pt += key_zh_cn.Length;
                         pt += 2;
                         for (int i = 0; i < 256; i++)
                         {
@@ -567,11 +559,11 @@ namespace aocrecs2
                 }
                 if (this.map_name == "")
                 {
-                    byte[] key6 = Encoding.GetEncoding("big5").GetBytes(str8);
-                    pt = seekData(subpt, hData, key6);
+                    byte[] key_zh_tw = Encoding.GetEncoding("big5").GetBytes("地圖類別");
+                    pt = seekData(subpt, hData, key_zh_tw);
                     if (pt > -1)
                     {
-                        pt += key6.Length;
+                        pt += key_zh_tw.Length;
                         pt += 2;
                         for (int i = 0; i < 256; i++)
                         {
@@ -585,11 +577,11 @@ namespace aocrecs2
                 }
                 if (this.map_name == "")
                 {
-                    byte[] key7 = Encoding.GetEncoding("ks_c_5601-1987").GetBytes(str9);
-                    pt = seekData(subpt, hData, key7);
+                    byte[] key_ko = Encoding.GetEncoding("ks_c_5601-1987").GetBytes("지도 종류");
+                    pt = seekData(subpt, hData, key_ko);
                     if (pt > -1)
                     {
-                        pt += key7.Length;
+                        pt += key_ko.Length;
                         pt += 2;
                         for (int i = 0; i < 256; i++)
                         {
@@ -603,11 +595,11 @@ namespace aocrecs2
                 }
                 if (this.map_name == "")
                 {
-                    byte[] key4 = Encoding.ASCII.GetBytes(str5);
-                    pt = seekData(subpt, hData, key4);
+                    byte[] key_de = Encoding.ASCII.GetBytes("Kartentyp");
+                    pt = seekData(subpt, hData, key_de);
                     if (pt > -1)
                     {
-                        pt += key4.Length;
+                        pt += key_de.Length;
                         pt += 2;
                         for (int i = 0; i < 256; i++)
                         {
